@@ -5,7 +5,7 @@ using System;
 namespace ScriptManagerWrappers {
 	public class MenuItemWrapper
 	{
-		public string Name { get; set; }
+		public string Name { get; }
 		public SnapAnchorWrapper SnapFromAnchor { get; } = new SnapAnchorWrapper();
 		public MenuItemWrapper(string namepassed) {
 			Name=namepassed;
