@@ -83,8 +83,8 @@ namespace ObleZa.SilentHunter5.Tests {
 			PeldeNex pn = new PeldeNex(folder,"Map");
 			ControlGroupWrapper compass = new ControlGroupWrapper("Compass");
 			ControlGroupWrapper clock = new ControlGroupWrapper("Clock");
-			pn.AddDraggable(compass,"Compass",true);
 			ControlGroupWrapper legend = new ControlGroupWrapper("Legend");
+			pn.AddDraggable(compass,"Compass",true);
 			pn.AddDraggable(clock,"Clock",true);
 			pn.AddDraggable(legend,"Legend",false);
 			pn.SetDraggablePosition(compass,1,2,3,4,5,6);
