@@ -132,9 +132,6 @@ namespace ObleZa.SilentHunter5 {
 				}
 				catch
 				{
-					// Failing to open the file drops every item already registered for this page,
-					// not just the one being requested.
-					items.Clear();
 					Trace.WriteLine("Unable to open and read "+draggablespath);
 					return;
 				}
@@ -187,6 +184,9 @@ namespace ObleZa.SilentHunter5 {
 			{
 				br.Close();
 				Trace.WriteLine("Error reading draggable item "+mi.ToString()+" Name="+draggableitemname + " from " + draggablespath);
+				// A damaged file still registers the control, keeping its own values.
+				if (VerifyMI(mi))
+					AddDraggableItem(new UserDraggableItem(mi,namepassed,isdraggablepassed));
 				return;
 			}
 			br.Close();  
