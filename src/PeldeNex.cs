@@ -176,8 +176,7 @@ namespace ObleZa.SilentHunter5 {
 				// constructor captures its current anchor values.
 				if (!found) {
 					// initialize positions when it first been added					
-					UserDraggableItem ud = new UserDraggableItem(mi,namepassed,isdraggablepassed);
-					AddDraggableItem(ud);
+					AddDraggableItem(new UserDraggableItem(mi,namepassed,isdraggablepassed));
 				}
 			}
 			catch
